@@ -82,9 +82,11 @@ namespace IndexedFolders
         {
             IndexedFolderComparer comp = new IndexedFolderComparer();
             ObservableCollection<IndexedFolder> cur = _LVFolders.ItemsSource as ObservableCollection<IndexedFolder>;
-            // RemovePath refreshes FolderItems, so cur can shrink during the loop; n is fixed at
-            // the start, and the i < cur.Count check stops out-of-range access.
-            for (int i = 0, n = cur.Count; i < n; i++)
+            // RemovePath refreshes FolderItems, so cur can shrink during the loop; walking from the
+            // end, a removal only moves items already visited, the loop ends after the starting
+            // count of steps even where nothing shrinks, and the i < cur.Count check stops
+            // out-of-range access.
+            for (int i = cur.Count - 1; i >= 0; i--)
             {
                 if (i<cur.Count && !_coreBackup.Contains(cur[i],comp))
                 {
