@@ -90,7 +90,7 @@ namespace IndexedFolders
             {
                 if (i<cur.Count && !_coreBackup.Contains(cur[i],comp))
                 {
-                    _core.RemovePath(cur[i].DisplayName);
+                    _core.RemovePath(cur[i].URL.Replace("file://", "").TrimStart('/'));
                 }
             }
             // Second pass walks the startup snapshot instead of the live list.
@@ -98,7 +98,7 @@ namespace IndexedFolders
             for (int i = 0, n = cur.Count; i < n; i++)
             {
                 if (!_core.FolderItems.Contains(cur[i],comp)){
-                    _core.AddPath(cur[i].DisplayName);
+                    _core.AddPath(cur[i].URL.Replace("file://", "").TrimStart('/'));
                 }
             }
             _core.Reindex();
@@ -130,7 +130,9 @@ namespace IndexedFolders
                     if (res)
                     {
                         Cursor = Cursors.Wait;
-                        _core.RemovePath(path);
+                        // path is the shell's localized name, shown in the question; the rule
+                        // takes the file-system path held in the URL.
+                        _core.RemovePath(selected.URL.Replace("file://", "").TrimStart('/'));
                         Cursor = Cursors.Arrow;
                     }
                 }
@@ -212,8 +214,9 @@ namespace IndexedFolders
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                System.Windows.Forms.MessageBox.Show(new Window1(pro[0].MainWindowHandle), ex.Message, Application.Current.MainWindow.Title, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
             }
             finally
             {
