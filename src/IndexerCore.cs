@@ -29,11 +29,11 @@ namespace IndexedFolders
         private void UpdateCollection()
         {
             _Folders.Clear();
-            CEnumSearchScopeRules rules = ((ISearchCrawlScopeManager)(_CrawlScopeManager)).EnumerateScopeRules();
+            CEnumSearchScopeRules rules = _CrawlScopeManager.EnumerateScopeRules();
             CSearchScopeRule rule ;
-            uint ulong2 = 0;
-            rules.Next(1, out rule, ref ulong2);
-            while (ulong2 > 0)
+            uint fetched = 0;
+            rules.Next(1, out rule, ref fetched);
+            while (fetched > 0)
             {
                 string url = rule.PatternOrURL;
                 if (url.StartsWith("file://") && rule.IsIncluded == 1)
@@ -43,7 +43,7 @@ namespace IndexedFolders
                     path = GetLocalizedPath(path);
                     _Folders.Add(new IndexedFolder(path,url));
                 }
-               rules.Next(1, out rule, ref ulong2);
+               rules.Next(1, out rule, ref fetched);
              }
         }
 
@@ -98,7 +98,7 @@ namespace IndexedFolders
         {
             // Removal adds an exclusion rule with the wildcard form instead of deleting the
             // include rule.
-            string brutPath = formatPath(path, true);
+            string exclusionPath = formatPath(path, true);
 
             _SEARCH_ITEM_PERSISTENT_CHANGE persistentChange;
             persistentChange.Change = _SEARCH_KIND_OF_CHANGE.SEARCH_CHANGE_DELETE;
@@ -108,7 +108,7 @@ namespace IndexedFolders
             int valueOut;
             _ChangedSink.OnItemsChanged(1, ref persistentChange, out valueOut);
             
-            _CrawlScopeManager.AddUserScopeRule(brutPath, 0, 0, 0);
+            _CrawlScopeManager.AddUserScopeRule(exclusionPath, 0, 0, 0);
             _CrawlScopeManager.SaveAll();
             Reindex();
             UpdateCollection();
@@ -161,10 +161,10 @@ namespace IndexedFolders
                 Stack<string> reverseparts = new Stack<string>();
                 for (DirectoryInfo parent = new DirectoryInfo(path); parent != null; parent = parent.Parent)
                 {
-                    Microsoft.WindowsAPICodePack.Shell.ShellFolder doc = Microsoft.WindowsAPICodePack.Shell.ShellObject.FromParsingName(parent.FullName) as Microsoft.WindowsAPICodePack.Shell.ShellFolder;
-                    if (doc != null && parent.Parent !=null)
+                    Microsoft.WindowsAPICodePack.Shell.ShellFolder shellFolder = Microsoft.WindowsAPICodePack.Shell.ShellObject.FromParsingName(parent.FullName) as Microsoft.WindowsAPICodePack.Shell.ShellFolder;
+                    if (shellFolder != null && parent.Parent !=null)
                     {
-                        reverseparts.Push(doc.GetDisplayName(Microsoft.WindowsAPICodePack.Shell.DisplayNameType.Default));
+                        reverseparts.Push(shellFolder.GetDisplayName(Microsoft.WindowsAPICodePack.Shell.DisplayNameType.Default));
                     }
                     else
                     {

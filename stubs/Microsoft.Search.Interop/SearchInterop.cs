@@ -88,12 +88,7 @@ namespace Microsoft.Search.Interop
         }
     }
 
-    public interface ISearchCrawlScopeManager
-    {
-        CEnumSearchScopeRules EnumerateScopeRules();
-    }
-
-    public class CSearchCrawlScopeManager : ISearchCrawlScopeManager
+    public class CSearchCrawlScopeManager
     {
         private readonly List<CSearchScopeRule> _rules = new List<CSearchScopeRule>();
 
