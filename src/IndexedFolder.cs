@@ -27,8 +27,7 @@ namespace IndexedFolders
         {
             if (Object.ReferenceEquals(item, null)) return 0;
 
-            int hashProductName = item.URL == null ? 0 : item.URL.GetHashCode();
-            return hashProductName ;
+            return item.URL == null ? 0 : item.URL.GetHashCode();
         }
     }
     public class IndexedFolder
