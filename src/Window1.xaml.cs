@@ -18,10 +18,10 @@ namespace IndexedFolders
     public partial class Window1 : Window, System.Windows.Forms.IWin32Window
     {
         /// <summary>
-        /// Finds running processes named like this assembly minus its extension; pro[0] provides
-        /// the owner handle for the message boxes, so at least one match is assumed.
+        /// Finds running processes named like this assembly minus its extension; _processes[0]
+        /// provides the owner handle for the message boxes, so at least one match is assumed.
         /// </summary>
-        private System.Diagnostics.Process[] pro = System.Diagnostics.Process.GetProcessesByName(AppDomain.CurrentDomain.FriendlyName.Substring(0, AppDomain.CurrentDomain.FriendlyName.LastIndexOf('.')));
+        private System.Diagnostics.Process[] _processes = System.Diagnostics.Process.GetProcessesByName(AppDomain.CurrentDomain.FriendlyName.Substring(0, AppDomain.CurrentDomain.FriendlyName.LastIndexOf('.')));
         private IndexerCore _core;
 
         /// <summary>
@@ -126,8 +126,7 @@ namespace IndexedFolders
                 if (path != null && path.Length > 0)
                 {
                     // Only a Yes answer removes the folder.
-                    bool res = System.Windows.Forms.MessageBox.Show(new Window1(pro[0].MainWindowHandle), String.Format(Dialog.txtRemoveConfirm, path), Application.Current.MainWindow.Title, System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Question) == System.Windows.Forms.DialogResult.Yes;
-                    if (res)
+                    if (System.Windows.Forms.MessageBox.Show(new Window1(_processes[0].MainWindowHandle), String.Format(Dialog.txtRemoveConfirm, path), Application.Current.MainWindow.Title, System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Question) == System.Windows.Forms.DialogResult.Yes)
                     {
                         Cursor = Cursors.Wait;
                         // path is the shell's localized name, shown in the question; the rule
@@ -185,8 +184,7 @@ namespace IndexedFolders
                     if (!string.IsNullOrEmpty(selectedPath))
                     {
                         // Get the selected path and find drive infomation
-                        var driveinfos = DriveInfo.GetDrives();
-                        foreach (var driveinfo in driveinfos)
+                        foreach (var driveinfo in DriveInfo.GetDrives())
                         {
                             // Compares roots like "C:\" exactly as strings, so any difference in
                             // case or form counts as no match.
@@ -201,22 +199,21 @@ namespace IndexedFolders
                     // Check if the drive is fixed
                     if (driveType != DriveType.Fixed)
                     {
-                        System.Windows.Forms.MessageBox.Show(new Window1(pro[0].MainWindowHandle), String.Format(Dialog.txtLocationCantBeSelected, Path.GetPathRoot(selectedPath)), Application.Current.MainWindow.Title, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Asterisk); 
+                        System.Windows.Forms.MessageBox.Show(new Window1(_processes[0].MainWindowHandle), String.Format(Dialog.txtLocationCantBeSelected, Path.GetPathRoot(selectedPath)), Application.Current.MainWindow.Title, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Asterisk); 
                     }
                     else
                     {
                         // A false result means the path is already in the crawl scope.
-                        bool res = _core.AddPath(selectedPath);
-                        if (!res)
+                        if (!_core.AddPath(selectedPath))
                         {
-                            System.Windows.Forms.MessageBox.Show(new Window1(pro[0].MainWindowHandle), Dialog.txtDuplicateFolderIndex, Application.Current.MainWindow.Title, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Asterisk); 
+                            System.Windows.Forms.MessageBox.Show(new Window1(_processes[0].MainWindowHandle), Dialog.txtDuplicateFolderIndex, Application.Current.MainWindow.Title, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Asterisk); 
                         }
                     }
                 }
             }
             catch (Exception ex)
             {
-                System.Windows.Forms.MessageBox.Show(new Window1(pro[0].MainWindowHandle), ex.Message, Application.Current.MainWindow.Title, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+                System.Windows.Forms.MessageBox.Show(new Window1(_processes[0].MainWindowHandle), ex.Message, Application.Current.MainWindow.Title, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
             }
             finally
             {
